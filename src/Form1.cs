@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Security.Principal;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Configuration;
 
 namespace EraporTunnel
 {
@@ -245,7 +246,7 @@ namespace EraporTunnel
         private async void btnUpdateApp_Click(object sender, EventArgs e)
         {
             string filePath = @"C:\newappraporsd2025\wwwroot\app\Config\App.php";
-            string urlUpdate = "https://ixretor.example/update_app.txt"; 
+            string urlUpdate = ConfigurationManager.AppSettings["ServerApi"] + "/update_app.txt"; 
 
             if (!File.Exists(filePath))
             {
@@ -272,8 +273,8 @@ namespace EraporTunnel
             });
         }
 
-        private async void btnInstal64_Click(object sender, EventArgs e) => await ProsesInstalAplikasi("https://github.com/cloudflare/cloudflared/releases/latest/download/cloudflared-windows-amd64.msi", "64-bit");
-        private async void btnInstal32_Click(object sender, EventArgs e) => await ProsesInstalAplikasi("https://github.com/cloudflare/cloudflared/releases/latest/download/cloudflared-windows-386.msi", "32-bit");
+        private async void btnInstal64_Click(object sender, EventArgs e) => await ProsesInstalAplikasi(ConfigurationManager.AppSettings["ServerUnduhan"] + "/cloudflared-windows-amd64.msi", "64-bit");
+        private async void btnInstal32_Click(object sender, EventArgs e) => await ProsesInstalAplikasi(ConfigurationManager.AppSettings["ServerUnduhan"] + "/cloudflared-windows-386.msi", "32-bit");
 
         private async Task ProsesInstalAplikasi(string url, string arsitektur)
         {
@@ -347,7 +348,7 @@ namespace EraporTunnel
             await JalankanProsesTerminal("Konfigurasi Token (Otomatis)", async (log, prog, ask) => {
                 log("> Menghubungi Server API (ixretor.example)...");
                 try {
-                    string urlApi = "https://ixretor.example/tunel/index.php";
+                    string urlApi = ConfigurationManager.AppSettings["ServerApi"] + "/tunel/index.php";
                     using (HttpClient client = new HttpClient()) {
                         string batListHtml = await client.GetStringAsync($"{urlApi}?action=bat_list&t={DateTime.Now.Ticks}");
                         
@@ -458,7 +459,7 @@ namespace EraporTunnel
                 try {
                     using (HttpClient client = new HttpClient()) {
                         var fc = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("nama_pc", Environment.MachineName) });
-                        await client.PostAsync("https://ixretor.example/tunel/index.php?action=release_token", fc);
+                        await client.PostAsync(ConfigurationManager.AppSettings["ServerApi"] + "/tunel/index.php?action=release_token", fc);
                     }
                     log("  Kaitan berhasil dilepaskan.");
                 } catch { log("  [WARNING] Gagal menghubungi API, melanjutkan pembersihan lokal..."); }
