@@ -399,7 +399,7 @@ namespace EraporTunnel
 
                                 string dirPath = @"C:\newappraporsd2025"; if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
                                 // Menyimpan domain yang didapat dari API
-                                File.WriteAllText(System.IO.Path.Combine(dirPath, "domain.txt"), domainApi);
+                                File.WriteAllText(dirPath + @"\domain.txt", domainApi);
 
                                 log("\n[SUKSES MUTLAK] PC ini berhasil di-online-kan.");
                                 log("Silakan akses Erapor Anda melalui tautan: https://" + domainApi);
