@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -68,7 +68,7 @@ namespace EraporTunnel.Tests
                 Assert.Contains("[DIBATALKAN]", Jendela.Tekan(form, "btnConfigAuto", ""));
 
                 foreach (string id in new[] { "TK-1001", "TK-1002", "TK-1003" })
-                    new WebClient().UploadValues(Server + "/tunel/index.php?action=lock_token", new System.Collections.Specialized.NameValueCollection { { "id", id }, { "nama_pc", "PC-LAIN" } });
+                    new WebClient().UploadValues(Server + "/tunel/index.php?action=lock_token", new NameValueCollection { { "id", id }, { "nama_pc", "PC-LAIN" } });
                 Assert.Contains("[GAGAL] Semua token di server sudah terpakai", Jendela.Tekan(form, "btnConfigAuto"));
 
                 Assert.Empty(Tunnel());
