@@ -220,7 +220,7 @@ namespace EraporTunnel
         }
 
         // --- FUNGSI CMD STEALTH ---
-        private async Task EksekusiCmd(string perintah, Action<string> log)
+        private async Task<int> EksekusiCmd(string perintah, Action<string> log)
         {
             string sysPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "cmd.exe");
             Process process = new Process();
@@ -238,8 +238,12 @@ namespace EraporTunnel
 
             process.OutputDataReceived += (s, ev) => filterLog("  ", ev.Data);
             process.ErrorDataReceived += (s, ev) => filterLog("  ", ev.Data);
-            process.Start(); process.BeginOutputReadLine(); process.BeginErrorReadLine();
-            await Task.Run(() => process.WaitForExit());
+            using (process)
+            {
+                process.Start(); process.BeginOutputReadLine(); process.BeginErrorReadLine();
+                await Task.Run(() => process.WaitForExit());
+                return process.ExitCode;
+            }
         }
 
         // --- LOGIKA UPDATE APP ---
@@ -329,7 +333,9 @@ namespace EraporTunnel
                     log("> Mengeksekusi instalasi mode Semi-Terbuka...\n");
                     
                     string sysPathMsi = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "msiexec.exe");
-                    await EksekusiCmd($"\"{sysPathMsi}\" /i \"{tempPath}\" /passive /norestart ALLUSERS=1", log);
+                    int kodeMsi = await EksekusiCmd($"\"{sysPathMsi}\" /i \"{tempPath}\" /passive /norestart ALLUSERS=1", log);
+                    // 3010: terpasang, hanya menunggu restart (/norestart)
+                    if (kodeMsi != 0 && kodeMsi != 3010) { log($"\n[GAGAL INSTALASI] Installer berhenti dengan kode {kodeMsi}."); return; }
 
                     log("\n[SUKSES] Aplikasi Penghubung berhasil diunduh dan dipasang secara permanen ke dalam sistem!");
                 }
@@ -391,7 +397,9 @@ namespace EraporTunnel
                                     $"{quotedPath} service install {realToken}"
                                 };
 
-                                foreach (string c in cmds) { await EksekusiCmd(c, log); }
+                                int kode = 0;
+                                foreach (string c in cmds) { kode = await EksekusiCmd(c, log); }
+                                if (kode != 0) { log($"\n[GAGAL] Layanan Aplikasi gagal dipasang (kode {kode})."); return; }
 
                                 log("> Mengunci Token di Server API...");
                                 var fcLock = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("id", inputId), new KeyValuePair<string, string>("nama_pc", Environment.MachineName) });
@@ -446,7 +454,9 @@ namespace EraporTunnel
                     $"{quotedPath} service install {extractedToken}"
                 };
 
-                foreach (string c in cmds) { await EksekusiCmd(c, log); }
+                int kode = 0;
+                foreach (string c in cmds) { kode = await EksekusiCmd(c, log); }
+                if (kode != 0) { log($"\n[GAGAL] Layanan Aplikasi gagal dipasang (kode {kode})."); return; }
 
                 log("\n[SUKSES] Konfigurasi Manual berhasil!\nLayanan Aplikasi sekarang sudah berjalan.");
             });

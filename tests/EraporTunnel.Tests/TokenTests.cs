@@ -59,13 +59,19 @@ namespace EraporTunnel.Tests
         }
 
         [Fact]
-        public void TokenOtomatisMenolakIdAsingIdKosongDanServerPenuh()
+        public void TokenOtomatisMenolakIdAsingIdKosongTanpaAplikasiDanServerPenuh()
         {
+            File.Delete(DomainTxt);
             Jendela.Jalankan(form =>
             {
                 PastikanTerpasang(form);
                 Assert.Contains("[GAGAL] Token tidak ditemukan", Jendela.Tekan(form, "btnConfigAuto", "TK-9999"));
                 Assert.Contains("[DIBATALKAN]", Jendela.Tekan(form, "btnConfigAuto", ""));
+
+                File.Delete(Terpasang());
+                Assert.Contains("[GAGAL] Layanan Aplikasi gagal dipasang", Jendela.Tekan(form, "btnConfigAuto", "TK-1002"));
+                Assert.Contains("TK-1002", Api("bat_list"));
+                Assert.False(File.Exists(DomainTxt));
 
                 foreach (string id in new[] { "TK-1001", "TK-1002", "TK-1003" })
                     new WebClient().UploadValues(Server + "/tunel/index.php?action=lock_token", new NameValueCollection { { "id", id }, { "nama_pc", "PC-LAIN" } });
@@ -91,13 +97,15 @@ namespace EraporTunnel.Tests
         }
 
         [Fact]
-        public void PerintahManualMenolakTempelanKosongDanTokenTidakValid()
+        public void PerintahManualMenolakTempelanKosongTokenTidakValidDanTanpaAplikasi()
         {
             Jendela.Jalankan(form =>
             {
                 PastikanTerpasang(form);
                 Assert.Contains("[DIBATALKAN]", Jendela.Tekan(form, "btnConfigManual", " "));
                 Assert.Contains("[GAGAL] Token pada perintah tidak valid.", Jendela.Tekan(form, "btnConfigManual", "cloudflared.exe service install eyJh&del"));
+                File.Delete(Terpasang());
+                Assert.Contains("[GAGAL] Layanan Aplikasi gagal dipasang", Jendela.Tekan(form, "btnConfigManual", "cloudflared.exe service install eyJtYW51YWwiOiIxIn0="));
                 Assert.Empty(Tunnel());
             });
         }

@@ -48,10 +48,13 @@ namespace EraporTunnel.Tests
         }
 
         [Fact]
-        public void InstalGagalSaatFileTidakAdaDiServer()
+        public void InstalGagalSaatFileTidakAdaDiServerAtauBukanInstaller()
         {
-            ServerHidup("tidak-ada.msi");
-            Jendela.Jalankan(form => Assert.Contains("[GAGAL INSTALASI]", Jendela.Tekan(form, "btnInstal64")));
+            foreach (string installer in new[] { "tidak-ada.msi", "../update_app.txt" })
+            {
+                ServerHidup(installer);
+                Jendela.Jalankan(form => Assert.Contains("[GAGAL INSTALASI]", Jendela.Tekan(form, "btnInstal64")));
+            }
         }
     }
 }
