@@ -403,7 +403,7 @@ namespace EraporTunnel
 
                                 log("> Mengunci Token di Server API...");
                                 var fcLock = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("id", inputId), new KeyValuePair<string, string>("nama_pc", Environment.MachineName) });
-                                await client.PostAsync($"{urlApi}?action=lock_token", fcLock);
+                                (await client.PostAsync($"{urlApi}?action=lock_token", fcLock)).EnsureSuccessStatusCode();
 
                                 string dirPath = @"C:\newappraporsd2025"; if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
                                 // Menyimpan domain yang didapat dari API
@@ -469,7 +469,7 @@ namespace EraporTunnel
                 try {
                     using (HttpClient client = new HttpClient()) {
                         var fc = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("nama_pc", Environment.MachineName) });
-                        await client.PostAsync(ConfigurationManager.AppSettings["ServerApi"] + "/tunel/index.php?action=release_token", fc);
+                        (await client.PostAsync(ConfigurationManager.AppSettings["ServerApi"] + "/tunel/index.php?action=release_token", fc)).EnsureSuccessStatusCode();
                     }
                     log("  Kaitan berhasil dilepaskan.");
                 } catch { log("  [WARNING] Gagal menghubungi API, melanjutkan pembersihan lokal..."); }
