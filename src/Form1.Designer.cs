@@ -3,20 +3,20 @@ using System.Windows.Forms;
 
 namespace EraporTunnel
 {
-    partial class Form1 : global::System.Windows.Forms.Form
+    partial class Form1
     {
-        private global::System.ComponentModel.IContainer components = null;
+        private System.ComponentModel.IContainer components = null;
 
-        private global::System.Windows.Forms.Label label1;
-        private global::System.Windows.Forms.Button btnUpdateApp;
-        private global::System.Windows.Forms.Button btnInstal64;
-        private global::System.Windows.Forms.Button btnInstal32;
-        private global::System.Windows.Forms.Button btnConfigAuto;
-        private global::System.Windows.Forms.Button btnConfigManual;
-        private global::System.Windows.Forms.Button btnHapusTunnel;
-        private global::System.Windows.Forms.Button btnDiagnosa;
-        private global::System.Windows.Forms.Label lbdomain;
-        private global::System.Windows.Forms.Label lbstatus;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Button btnUpdateApp;
+        private System.Windows.Forms.Button btnInstal64;
+        private System.Windows.Forms.Button btnInstal32;
+        private System.Windows.Forms.Button btnConfigAuto;
+        private System.Windows.Forms.Button btnConfigManual;
+        private System.Windows.Forms.Button btnHapusTunnel;
+        private System.Windows.Forms.Button btnDiagnosa;
+        private System.Windows.Forms.Label lbdomain;
+        private System.Windows.Forms.Label lbstatus;
 
         protected override void Dispose(bool disposing)
         {
